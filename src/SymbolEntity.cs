@@ -144,8 +144,9 @@ namespace TALDANEX.Entities.SymbolEntity
                     this.MetaClassName = AttrValue.ToString();
                     break;
                 case "CUSTOMPROPERTIES":
-                    tmpByteStream = new MemoryStream();
-                    byte[] bytes = tmpByteStream.GetBuffer();
+                    tmpByteStream = new MemoryStream((byte[])AttrValue);
+                    BinaryFormatter bf = new BinaryFormatter();
+                    m_Properties = (CustomProperties)bf.Deserialize(tmpByteStream);
                     break;
                 case "GEOMETRY":
                     if (AttrValue != null)
