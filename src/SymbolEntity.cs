@@ -25,11 +25,9 @@ namespace TALDANEX.Entities.SymbolEntity
 
         private Geometry m_Geometry = null;
 
-        private MemoryStream tmpStream;
-
-        public void GetValueByAttr(string Name, object[,] Properties)
+        public object GetValueByAttr(string Name, object[,] Properties)
         {
-            object[,] tmpProperty = null;
+            object tmpProperty = null;
             //取Properties的ＮＡＭＥ的值
             object[] tmpName = new object[Properties.GetUpperBound(1) + 1];
             for (int i = 0; i <= Properties.GetUpperBound(1); i++)
@@ -43,13 +41,13 @@ namespace TALDANEX.Entities.SymbolEntity
                 if (String.Compare((string)tmpName[i], Name) == 0)
                 {
                     //当找到后取Properties的VALUE值
-                    tmpProperty = (object[,])Properties[1, i];
+                    tmpProperty = Properties[1, i];
                 }
             }
+            return tmpProperty;
         }
-        public void SetValueByAttr(string Name, object[,] Properties)
+        public void SetValueByAttr(string Name, object[,] Properties, object Value)
         {
-            object[,] tmpProperty = null;
             //取Properties的ＮＡＭＥ和VALUE的值
             object[] tmpName = new object[Properties.GetUpperBound(1) + 1];
             object[] tmpValue = new object[Properties.GetUpperBound(1) + 1];
@@ -65,7 +63,7 @@ namespace TALDANEX.Entities.SymbolEntity
                 if (String.Compare((string)tmpName[i], Name) == 0)
                 {
                     //当找到后设置tmpValue的值
-                    tmpValue[i] = tmpProperty;
+                    tmpValue[i] = Value;
                 }
             }
             long tmpint = 0;
@@ -186,10 +184,10 @@ namespace TALDANEX.Entities.SymbolEntity
                     Height = Convert.ToSingle(AttrValue);
                     break;
                 case "SYMBOLTYPE":
-                    // The value goes through ToString and then Convert.ToInt32, so it must be a
-                    // number or a numeric string such as "2". An enum name such as "stIconSymbol"
-                    // makes Convert.ToInt32 throw.
-                    symbolType = (SymbolType)(Convert.ToInt32(AttrValue.ToString()));
+                    // The value goes through Convert.ToInt32, so it must be a SymbolType, a number
+                    // or a numeric string such as "2". An enum name such as "stIconSymbol" makes
+                    // Convert.ToInt32 throw.
+                    symbolType = (SymbolType)(Convert.ToInt32(AttrValue));
                     break;
                 default:
                     m_Properties.SetProperties(AttrValue);
@@ -288,14 +286,14 @@ namespace TALDANEX.Entities.SymbolEntity
         {
             BinaryWriter bw = new BinaryWriter(AStream);
             Int32 intCount;
-            object[] tmpName = new object[Value.GetUpperBound(0) + 1];
-            object[] tmpValue = new object[Value.GetUpperBound(0) + 1];
+            object[] tmpName = new object[Value.GetUpperBound(1) + 1];
+            object[] tmpValue = new object[Value.GetUpperBound(1) + 1];
             intCount = -1;
             if (!Value.GetType().IsArray)
             {
                 bw.Write(intCount);
             }
-            for (int i = 0; i <= Value.GetLowerBound(0); i++)
+            for (int i = 0; i <= Value.GetUpperBound(1); i++)
             {
                 tmpName[i] = Value[0, i];
                 tmpValue[i] = Value[1, i];
@@ -304,21 +302,21 @@ namespace TALDANEX.Entities.SymbolEntity
             {
                 bw.Write(intCount);
             }
-            intCount = Value.GetUpperBound(0) - Value.GetLowerBound(0);
+            intCount = Value.GetUpperBound(1) - Value.GetLowerBound(1) + 1;
             if (intCount < 0)
             {
                 bw.Write(intCount);
             }
             bw.Write(intCount);
-            for (int i = 0; i <= intCount; i++)
+            for (int i = 0; i < intCount; i++)
             {
-                BinaryFormatter bt = new BinaryFormatter();
-                tmpStream = new MemoryStream();
-                bt.Serialize(tmpStream, tmpName[i]);
-                bt.Serialize(tmpStream, tmpValue[i]);
+                // Names and values are written as strings, in the name-then-value pairs that
+                // ReadPropertiesFromIStream reads.
+                bw.Write(Convert.ToString(tmpName[i]));
+                bw.Write(Convert.ToString(tmpValue[i]));
             }
         }
-        public void ReadPropertiesFromIStream(Stream AStream, object[,] Value)
+        public void ReadPropertiesFromIStream(Stream AStream, ref object[,] Value)
         {
             BinaryReader br = new BinaryReader(AStream);
             int intCount;

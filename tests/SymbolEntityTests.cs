@@ -52,6 +52,8 @@ namespace TALDANEX.Entities.Tests
             tmpSymbol.SetAttrByName("SYMBOLTYPE", "1");
             Assert.Equal(SymbolType.stGraphSymbol, tmpSymbol.symbolType);
             Assert.Throws<FormatException>(() => tmpSymbol.SetAttrByName("SYMBOLTYPE", "stIconSymbol"));
+            tmpSymbol.SetAttrByName("SYMBOLTYPE", SymbolType.stPointSymbol);
+            Assert.Equal(SymbolType.stPointSymbol, tmpSymbol.GetAttrByName("SYMBOLTYPE"));
             Assert.Null(tmpSymbol.GetAttrByName("NoSuchAttribute"));
         }
 
@@ -125,6 +127,25 @@ namespace TALDANEX.Entities.Tests
             CustomProperties tmpProperties = (CustomProperties)bf.Deserialize(
                 new MemoryStream((byte[])tmpTarget.GetAttrByName("CUSTOMPROPERTIES")));
             Assert.Equal(new object[,] { { "Colour", "Size" }, { "Red", 3 } }, tmpProperties.GetProperties());
+        }
+
+        [Fact]
+        public void PropertiesArrayIsSetAndReadByNameAndRoundTripsThroughStream()
+        {
+            Symbol tmpSymbol = new Symbol();
+            object[,] tmpProperties = new object[,] { { "Colour", "Size" }, { "Red", 3 } };
+            tmpSymbol.SetValueByAttr("Size", tmpProperties, 4);
+            Assert.Equal(4, tmpSymbol.GetValueByAttr("Size", tmpProperties));
+            Assert.Equal("Red", tmpSymbol.GetValueByAttr("Colour", tmpProperties));
+            Assert.Null(tmpSymbol.GetValueByAttr("Weight", tmpProperties));
+
+            MemoryStream tmpStream = new MemoryStream();
+            tmpSymbol.WritePropertiesToIStream(tmpStream, tmpProperties);
+            tmpStream.Position = 0;
+            object[,] tmpRead = null;
+            tmpSymbol.ReadPropertiesFromIStream(tmpStream, ref tmpRead);
+            Assert.Equal(tmpStream.Length, tmpStream.Position);
+            Assert.Equal(new object[,] { { "Colour", "Size" }, { "Red", "4" } }, tmpRead);
         }
 
         [Fact]
