@@ -90,7 +90,6 @@ namespace TALDANEX.Entities.SymbolEntity
                     return this.MetaClassName;
                 case "CUSTOMPROPERTIES":
                     BinaryFormatter bf = new BinaryFormatter();
-                    tmpStream = new MemoryStream();
                     bf.Serialize(tmpStream, m_Properties);
                     // GetBuffer returns the whole internal buffer, which can be longer than the
                     // bytes actually written. Callers must not rely on the array length.
@@ -319,7 +318,6 @@ namespace TALDANEX.Entities.SymbolEntity
         public void ReadPropertiesFromIStream(Stream AStream, ref object[,] Value)
         {
             BinaryReader br = new BinaryReader(AStream);
-            int intCount;
             int intIndex = br.ReadInt32();
             // A negative count means no properties were written, and nothing more is read.
             if (intIndex < 0)
